@@ -1,0 +1,41 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace BioLib
+{
+	public class EllipseClass
+	{
+		private Point m_Focus1;
+		private Point m_Focus2;
+		private int m_2a;
+		private int m_Left;
+		private int m_Right;
+		
+		public bool PointInEllipse(int x, int y)
+		{
+			int dist1;
+			int dist2;
+			
+			dist1=GetDistance(x,y,m_Focus1.X, m_Focus1.Y);
+			dist2=GetDistance(x,y,m_Focus2.X, m_Focus2.Y);
+			return (dist1+dist2)<=m_2a;
+
+		}
+
+		public int Left()
+		{
+			return (m_Left);
+		}
+
+		public int Right()
+		{
+			return (m_Right);
+		}
+
+		private int GetDistance(int x1, int y1, int x2, int y2)
+		{
+			return (Convert.ToInt32(Math.Sqrt(Math.Pow(((double)(x1-x2)),2)+Math.Pow(((double)(y1-y2)),2))));
+		}
+	}
+}

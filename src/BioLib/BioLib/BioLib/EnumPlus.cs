@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+namespace BioLib
+{
+	public class EnumPlus
+	{
+		public EnumPlus()
+		{
+		}
+	}
+}

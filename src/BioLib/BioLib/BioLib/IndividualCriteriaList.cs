@@ -1,0 +1,336 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Windows.Forms;
+using System.Xml;
+using System.Xml.XPath;
+
+namespace BioLib
+{
+	public class IndividualCriteriaList
+	{
+		private object[][] m_CriteriaVal;
+		private int[][] m_CriteriaVarIndex;
+		private int[][] m_CriteriaOp;
+		private int[][] m_CriteriaANDOR;
+		private Comparer m_Comp;
+
+		public IndividualCriteriaList()
+		{
+			m_Comp=Comparer.Default;
+		}
+
+		public IndividualCriteriaList(XPathNavigator Nav, XmlDocument doc, Population popRef)
+		{
+			XPathNodeIterator iter;
+			int i;
+			string[] critList;
+
+			m_Comp=Comparer.Default;
+	
+			iter=Nav.Select("Criteria");
+			critList=new string[iter.Count];							
+			i=0;
+			while (iter.MoveNext())
+			{
+				critList[i++]=iter.Current.Value;
+			}
+			BuildCriteria(popRef, critList);
+		}
+
+		public object GetVal(int index, int subIndex)
+		{
+			return m_CriteriaVal[index][subIndex];
+		}
+
+		public int GetVarIndex(int index, int subIndex)
+		{
+			return m_CriteriaVarIndex[index][subIndex];
+		}
+
+		public int GetOp(int index, int subIndex)
+		{
+			return m_CriteriaOp[index][subIndex];
+		}
+
+		public int GetAndOr(int index, int subIndex)
+		{
+			return m_CriteriaANDOR[index][subIndex];
+		}
+
+		public int BuildCriteria(Population popRef, string[] critList)
+		{
+			int i;
+			int n;
+			int c;
+			int m;
+			string[] tSplit;
+			Operators ops;
+			int len;
+			int temp;
+			int j;
+			int place;
+			string s;
+			ArrayList a;
+
+			n=critList.Length;
+			m_CriteriaVal=new object[n][];
+			m_CriteriaVarIndex=new int[n][];
+			m_CriteriaOp=new int[n][];
+			m_CriteriaANDOR=new int[n][];
+			ops=new Operators();
+			for (i=0;i<n;i++)
+			{
+				// count occurrences of " (for quoted strings)
+				// make sure that there's an even number of quotes
+				// split whereever there is a space, unless inside quotes
+				// 1. simple split
+				// 2. inside quotes, combine the entries without the quotes
+				len=0;
+				temp=critList[i].IndexOf("\""); // count quotes
+				while (temp>-1)
+				{
+					len++;
+					temp=critList[i].IndexOf("\"",temp+1);
+				}
+				if (len==0) // no strings with spaces -- simple split
+				{
+					tSplit=critList[i].Split(' ');
+				}
+				else if ((len%2)!=0) // can't be right if odd
+					return i;
+				else
+				{
+					a=new ArrayList();
+					j=0;
+					while (j>=0 && j<critList[i].Length)
+					{
+						place=critList[i].IndexOf(" ", j);
+						if (place<0)
+							place=critList[i].Length;
+						s=critList[i].Substring(j,place-j).Trim();
+						len=s.IndexOf("\"");
+						if (len>0) // quote should be the first character
+							return i;
+						if (len==0)
+						{
+							// march to next quote
+							len=s.IndexOf("\"",len+1);
+							if (len<0)
+							{
+								// need to move on to next space
+								place=critList[i].IndexOf("\"",place+1);
+								if (place<0)
+									return i;
+								s=critList[i].Substring(j+1,place-j-1).Trim();
+							}
+							else if (len==s.Length-1)
+							{
+								s=s.Substring(1,s.Length-2).Trim();
+							}
+							else
+								return i;
+						}
+						a.Add(s);
+						j=place+1;
+					}
+					tSplit=new string[a.Count];
+					for (len=0;len<a.Count;len++)
+						tSplit[len]=a[len].ToString();
+
+				}
+
+				if ((tSplit.Length%4)!=3) // make sure that we have this %4 to account for the end condition
+					return i;
+				m=(tSplit.Length+1)/4;
+				m_CriteriaVal[i]=new object[m];
+				m_CriteriaVarIndex[i]=new int[m];
+				m_CriteriaOp[i]=new int[m];
+				m_CriteriaANDOR[i]=new int[m];
+				m_CriteriaVarIndex[i][0]=popRef.GetAddlVarIndexFromName(tSplit[0]);
+				m_CriteriaOp[i][0]=ops.GetOperator(tSplit[1]);
+				m_CriteriaVal[i][0]=DataTypes.ObjectConvert(tSplit[2],popRef.GetAdditionalVarType(m_CriteriaVarIndex[i][0]));
+				for (c=1;c<m;c++)
+				{
+					m_CriteriaANDOR[i][c]=ops.GetOperator(tSplit[c*3]);
+					m_CriteriaVarIndex[i][c]=popRef.GetAddlVarIndexFromName(tSplit[c*3+1]);
+					m_CriteriaOp[i][c]=ops.GetOperator(tSplit[c*3+2]);
+					m_CriteriaVal[i][c]=DataTypes.ObjectConvert(tSplit[c*3+3],popRef.GetAdditionalVarType(m_CriteriaVarIndex[i][c]));
+				}
+				for (c=0;c<m;c++)
+				{
+					if (m_CriteriaANDOR[i][c]==-1 || m_CriteriaVarIndex[i][c]==-1 || m_CriteriaOp[i][c]==-1)
+						return i; // error -- one of the entries couldn't be found
+				}
+			}
+			return -1;
+		}
+
+		public int BuildCriteria(Population popRef,string critList)
+		{
+			string[] tmp={critList};
+
+			return BuildCriteria(popRef, tmp);
+		}
+
+		public int GetNumCriteria()
+		{
+			return m_CriteriaVal.Length;
+		}
+
+		public int GetNumCriteriaElements(int index)
+		{
+			return m_CriteriaVal[index].Length;
+		}
+
+		public bool TestCriteria(Individual ind, int criteriaIndex)
+		{
+			int i;
+			bool retVal=false;
+			bool val;
+
+			for (i=0;i<m_CriteriaVal[criteriaIndex].Length;i++)
+			{
+				val=TestVal(ind.GetAddlVar(m_CriteriaVarIndex[criteriaIndex][i]), m_CriteriaVal[criteriaIndex][i], m_CriteriaOp[criteriaIndex][i]);
+				if (i==0)
+					retVal=val;
+				else
+				{
+					switch (m_CriteriaANDOR[criteriaIndex][i])
+					{
+						case Operators.OP_AND:
+							retVal=(retVal==false)?false:val;
+							break;
+						case Operators.OP_AND_NOT:
+							retVal=(retVal==true && val==false)?true:false;
+							break;
+						case Operators.OP_OR:
+							retVal=(retVal==true)?true:val;
+							break;
+					}
+				}
+			}
+			
+			return retVal;
+		}
+
+		public bool TestCriteria(object[] varVals, int criteriaIndex)
+		{
+			int i;
+			bool retVal=false;
+			bool val;
+
+			for (i=0;i<m_CriteriaVal[criteriaIndex].Length;i++)
+			{
+				val=TestVal(varVals[m_CriteriaVarIndex[criteriaIndex][i]], m_CriteriaVal[criteriaIndex][i], m_CriteriaOp[criteriaIndex][i]);
+				if (i==0)
+					retVal=val;
+				else
+				{
+					switch (m_CriteriaANDOR[criteriaIndex][i])
+					{
+						case Operators.OP_AND:
+							retVal=(retVal==false)?false:val;
+							break;
+						case Operators.OP_AND_NOT:
+							retVal=(retVal==true && val==false)?true:false;
+							break;
+						case Operators.OP_OR:
+							retVal=(retVal==true)?true:val;
+							break;
+					}
+				}
+			}
+			
+			return retVal;
+		}
+
+		public int TestCriteriaExclusive(Individual ind)
+		{
+			int i=0;
+			int retVal=-1;
+
+			while (i<m_CriteriaVal.Length && retVal<0)
+			{
+				if (TestCriteria(ind, i))
+					retVal=i;
+				else
+					i++;
+			}
+			return retVal;
+		}
+
+		public int TestCriteriaExclusive(object[] varVals)
+		{
+			int i=0;
+			int retVal=-1;
+
+			while (i<m_CriteriaVal.Length && retVal<0)
+			{
+				if (TestCriteria(varVals, i))
+					retVal=i;
+				else
+					i++;
+			}
+			return retVal;
+		}
+
+		private bool TestVal(object test, object crit, int op)
+		{
+			bool retVal=false;
+
+			switch(op)
+			{
+				case Operators.OP_EQUALS:
+					retVal= m_Comp.Compare(test,crit)==0;
+					break;
+				case Operators.OP_NOT_EQUAL:
+					retVal= m_Comp.Compare(test,crit)!=0;
+					break;
+				case Operators.OP_GREATER_THAN:
+					retVal=m_Comp.Compare(test,crit)>0;
+					break;
+				case Operators.OP_GREATER_THAN_EQUAL:
+					retVal=m_Comp.Compare(test,crit)>=0;
+					break;
+				case Operators.OP_LESS_THAN:
+					retVal=m_Comp.Compare(test,crit)<0;
+					break;
+				case Operators.OP_LESS_THAN_EQUAL:
+					retVal=m_Comp.Compare(test,crit)<=0;
+					break;
+				default:
+					retVal=false;
+					break;
+			}
+			return retVal;
+		}
+
+		public string GetCriteriaString(Population popRef, int index)
+		{
+			Operators ops=new Operators();
+			string retVal;
+			int i;
+
+			retVal=popRef.GetAdditionalVarName(m_CriteriaVarIndex[index][0])+" "+ops.OpString(m_CriteriaOp[index][0])+" "+m_CriteriaVal[index][0].ToString();
+			for (i=1;i<m_CriteriaVal[index].Length;i++)
+			{
+				retVal=retVal+" "+ops.OpString(m_CriteriaANDOR[index][i])+" "+popRef.GetAdditionalVarName(m_CriteriaVarIndex[index][i])+" "+ops.OpString(m_CriteriaOp[index][i])+" "+m_CriteriaVal[index][i].ToString();
+			}
+			return retVal;
+		}
+
+		public void ToXML(XmlElement iclNode, XmlDocument doc, Population popRef)
+		{		
+			XmlElement e;
+			int i;
+
+			for (i=0;i<m_CriteriaVal.Length;i++)
+			{
+				e=doc.CreateElement("Criteria");
+				e.InnerText=GetCriteriaString(popRef, i);
+				iclNode.AppendChild(e);
+			}
+		}
+	}
+}
