@@ -198,13 +198,13 @@ namespace BioLib
 				{
 					switch (m_CriteriaANDOR[criteriaIndex][i])
 					{
-						case Operators.OP_AND:
+						case Operators.And:
 							retVal=(retVal==false)?false:val;
 							break;
-						case Operators.OP_AND_NOT:
+						case Operators.AndNot:
 							retVal=(retVal==true && val==false)?true:false;
 							break;
-						case Operators.OP_OR:
+						case Operators.Or:
 							retVal=(retVal==true)?true:val;
 							break;
 					}
@@ -229,13 +229,13 @@ namespace BioLib
 				{
 					switch (m_CriteriaANDOR[criteriaIndex][i])
 					{
-						case Operators.OP_AND:
+						case Operators.And:
 							retVal=(retVal==false)?false:val;
 							break;
-						case Operators.OP_AND_NOT:
+						case Operators.AndNot:
 							retVal=(retVal==true && val==false)?true:false;
 							break;
-						case Operators.OP_OR:
+						case Operators.Or:
 							retVal=(retVal==true)?true:val;
 							break;
 					}
@@ -281,22 +281,22 @@ namespace BioLib
 
 			switch(op)
 			{
-				case Operators.OP_EQUALS:
+				case Operators.Equal:
 					retVal= m_Comp.Compare(test,crit)==0;
 					break;
-				case Operators.OP_NOT_EQUAL:
+				case Operators.NotEqual:
 					retVal= m_Comp.Compare(test,crit)!=0;
 					break;
-				case Operators.OP_GREATER_THAN:
+				case Operators.GreaterThan:
 					retVal=m_Comp.Compare(test,crit)>0;
 					break;
-				case Operators.OP_GREATER_THAN_EQUAL:
+				case Operators.GreaterThanOrEqual:
 					retVal=m_Comp.Compare(test,crit)>=0;
 					break;
-				case Operators.OP_LESS_THAN:
+				case Operators.LessThan:
 					retVal=m_Comp.Compare(test,crit)<0;
 					break;
-				case Operators.OP_LESS_THAN_EQUAL:
+				case Operators.LessThanOrEqual:
 					retVal=m_Comp.Compare(test,crit)<=0;
 					break;
 				default:
