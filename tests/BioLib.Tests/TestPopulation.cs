@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Xml.XPath;
+using Xunit;
 
 namespace BioLib.Tests
 {
@@ -38,6 +39,22 @@ namespace BioLib.Tests
 		public void CurrentToHistory()
 		{
 			ConvertCurrentToHistory();
+		}
+
+		// GetSpatialSorted orders the individuals by x, then y, and each knows its place in that order
+		public static void AssertSpatialOrder(Population p)
+		{
+			for (long i=0;i<p.NumIndividuals();i++)
+			{
+				long at=p.GetSpatialSorted(i);
+
+				Assert.Equal(i, p.GetIndividual(at).GetSpatialIndex());
+				if (i>0)
+				{
+					long before=p.GetSpatialSorted(i-1);
+					Assert.True(p.GetX(before)<p.GetX(at) || (p.GetX(before)==p.GetX(at) && p.GetY(before)<=p.GetY(at)));
+				}
+			}
 		}
 
 		public static TestPopulation Load(string xml)
