@@ -490,17 +490,17 @@ namespace BioLib
 			m_NumPopVars = 0;
 			m_NumAdditionalVars = 0;
 
+			m_NumIndividuals = contentsArray.Count - numHeaderRows - 1;
+			m_SpatialSorted = new long[m_NumIndividuals];
+			
+			m_IndividualArray = new Individual[m_NumIndividuals];
+			
 			// Load the different types of variables
 			int i, j;
 			for (i = 0; i < row.Length; i ++)
 				if (i != xReplacePos && i != yReplacePos && i != nameReplacePos)
 					AddAdditionalVar(row[i], DataTypes.DataTypesEnum.StringData, "");
 
-			m_NumIndividuals = contentsArray.Count - numHeaderRows - 1;
-			m_SpatialSorted = new long[m_NumIndividuals];
-			
-			m_IndividualArray = new Individual[m_NumIndividuals];
-			
 			for (i = 0; i < m_NumIndividuals; i ++)
 				m_SpatialSorted[i] = i;
 			

@@ -141,5 +141,59 @@ namespace BioLib.Tests
 			Assert.False(p.AddHistoryXML(new string[] {one, one+".missing"}, null));
 			Assert.False(p.AddHistoryXMLSingleTimeStep(one+".missing"));
 		}
+
+		const string Text="id,x,y,sex,age\na,1,1,M,3\nb,5,5,F,7\nc,9,2,M,2\n";
+
+		[Fact]
+		public void LoadsPopulationFromDelimitedText()
+		{
+			TestPopulation p=new TestPopulation();
+
+			p.LoadText(TestPopulation.Write(Text), 0, ",");
+			Assert.True(p.Initialized());
+			Assert.Equal(3, p.NumIndividuals());
+			Assert.Equal(2, p.NumAdditionalVars());
+			Assert.Equal("age", p.GetAdditionalVarName(1));
+			Assert.Equal(DataTypes.DataTypesEnum.StringData, p.GetAdditionalVarType(0));
+			Assert.Equal("F", p.GetIndividual("b").GetAddlVar(0));
+			Assert.Equal("2", p.GetIndividual("c").GetAddlVar(1));
+			Assert.Equal(9, p.GetX(2));
+			Assert.Equal(2, p.GetIndividual("c").GetSpatialIndex());
+
+			p.LoadText(TestPopulation.Write("survey 2026\nX;Y;Name\n4;6;z\n"), 1, ";");
+			Assert.True(p.Initialized());
+			Assert.Equal(6, p.GetIndividual("z").GetY());
+			Assert.Equal(0, p.NumAdditionalVars());
+		}
+
+		[Theory]
+		[InlineData("id,y,sex\na,1,M\n")]
+		[InlineData("id,x,sex\na,1,M\n")]
+		[InlineData("x,y,sex\n1,1,M\n")]
+		[InlineData(null)]
+		public void TextWithoutPositionOrNameColumnsOrFileIsNotLoaded(string text)
+		{
+			TestPopulation p=new TestPopulation();
+
+			p.LoadText(text==null ? Path.Combine(Path.GetTempPath(), "no-such-population.csv") : TestPopulation.Write(text), 0, ",");
+			Assert.False(p.Initialized());
+		}
+
+		[Fact]
+		public void AddsHistoryFromTextFiles()
+		{
+			TestPopulation p=new TestPopulation();
+			string one=TestPopulation.Write("id,x,y,sex,age\na,1,1,M,3\nb,15,5,F,7\n");
+			string two=TestPopulation.Write("id,x,y,sex,age\na,11,1,M,4\nb,15,5,F,8\nc,19,9,M,3\n");
+			System.Drawing.Rectangle r=new System.Drawing.Rectangle(10, 0, 10, 10);
+
+			p.LoadText(TestPopulation.Write(Text), 0, ",");
+			Assert.True(p.AddHistoryText(new string[] {one, two}, 0, ",", null));
+			Assert.Equal(3, p.NumTimeStepsSimulated());
+			Assert.Equal(1, p.FindIndividualCountAtLocation(0, r));
+			Assert.Equal(3, p.FindIndividualCountAtLocation(1, r));
+			Assert.Equal("4", p.GetIndividualAddlVarHistory(1, "a", 1));
+			Assert.False(p.AddHistoryText(new string[] {one+".missing"}, 0, ",", null));
+		}
 	}
 }
