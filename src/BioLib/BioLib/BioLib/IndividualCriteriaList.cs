@@ -123,6 +123,7 @@ namespace BioLib
 								if (place<0)
 									return i;
 								s=critList[i].Substring(j+1,place-j-1).Trim();
+								place++; // the next space follows the closing quote
 							}
 							else if (len==s.Length-1)
 							{
@@ -149,13 +150,13 @@ namespace BioLib
 				m_CriteriaANDOR[i]=new int[m];
 				m_CriteriaVarIndex[i][0]=popRef.GetAddlVarIndexFromName(tSplit[0]);
 				m_CriteriaOp[i][0]=ops.GetOperator(tSplit[1]);
-				m_CriteriaVal[i][0]=DataTypes.ObjectConvert(tSplit[2],popRef.GetAdditionalVarType(m_CriteriaVarIndex[i][0]));
+				m_CriteriaVal[i][0]=(m_CriteriaVarIndex[i][0]<0)?null:DataTypes.ObjectConvert(tSplit[2],popRef.GetAdditionalVarType(m_CriteriaVarIndex[i][0]));
 				for (c=1;c<m;c++)
 				{
-					m_CriteriaANDOR[i][c]=ops.GetOperator(tSplit[c*3]);
-					m_CriteriaVarIndex[i][c]=popRef.GetAddlVarIndexFromName(tSplit[c*3+1]);
-					m_CriteriaOp[i][c]=ops.GetOperator(tSplit[c*3+2]);
-					m_CriteriaVal[i][c]=DataTypes.ObjectConvert(tSplit[c*3+3],popRef.GetAdditionalVarType(m_CriteriaVarIndex[i][c]));
+					m_CriteriaANDOR[i][c]=ops.GetOperator(tSplit[c*4-1]);
+					m_CriteriaVarIndex[i][c]=popRef.GetAddlVarIndexFromName(tSplit[c*4]);
+					m_CriteriaOp[i][c]=ops.GetOperator(tSplit[c*4+1]);
+					m_CriteriaVal[i][c]=(m_CriteriaVarIndex[i][c]<0)?null:DataTypes.ObjectConvert(tSplit[c*4+2],popRef.GetAdditionalVarType(m_CriteriaVarIndex[i][c]));
 				}
 				for (c=0;c<m;c++)
 				{
