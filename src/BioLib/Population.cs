@@ -1786,7 +1786,7 @@ namespace BioLib
 			long foundat = -1;
 			
 			long middle;
-			if (this.PointLessThan(x, y, GetX (m_SpatialSorted[m_NumIndividuals / 2]), GetY (m_SpatialSorted[m_NumIndividuals / 2]), true))
+			if (this.PointLessThan(x - radius, y - radius, GetX (m_SpatialSorted[m_NumIndividuals / 2]), GetY (m_SpatialSorted[m_NumIndividuals / 2]), true))
 				middle = 0;
 			else
 				middle = m_NumIndividuals / 2;
@@ -1854,7 +1854,7 @@ namespace BioLib
 				{
 					break;
 				}
-				else if (this.GetX(m_SpatialSorted[index]) >= r.X)
+				else if (this.PointInRect(GetX (m_SpatialSorted[index]), GetY (m_SpatialSorted[index]), r))
 				{
 					foundat = index;
 					break;
@@ -1885,7 +1885,7 @@ namespace BioLib
 			long foundat = -1;
 			
 			long middle;
-			if (this.PointLessThan(el.Left(), el.Right(), GetX (m_SpatialSorted[m_NumIndividuals / 2]), GetY (m_SpatialSorted[m_NumIndividuals / 2]), true))
+			if (this.PointLessThan(el.Left(), int.MinValue, GetX (m_SpatialSorted[m_NumIndividuals / 2]), GetY (m_SpatialSorted[m_NumIndividuals / 2]), true))
 				middle = 0;
 			else
 				middle = m_NumIndividuals / 2;
@@ -1896,7 +1896,7 @@ namespace BioLib
 				{
 					break;
 				}
-				else if (this.GetX(m_SpatialSorted[index]) >= el.Left())
+				else if (el.PointInEllipse(GetX (m_SpatialSorted[index]), GetY (m_SpatialSorted[index])))
 				{
 					foundat = index;
 					break;
@@ -2022,7 +2022,7 @@ namespace BioLib
 			ArrayList list = new ArrayList ();
 			
 			long middle;
-			if (this.PointLessThan(x, y, GetX (m_SpatialSorted[m_NumIndividuals / 2]), GetY (m_SpatialSorted[m_NumIndividuals / 2]), true))
+			if (this.PointLessThan(x - radius, y - radius, GetX (m_SpatialSorted[m_NumIndividuals / 2]), GetY (m_SpatialSorted[m_NumIndividuals / 2]), true))
 				middle = 0;
 			else
 				middle = m_NumIndividuals / 2;
@@ -2087,7 +2087,7 @@ namespace BioLib
 			ArrayList list = new ArrayList ();
 			
 			long middle;
-			if (this.PointLessThan(x, y, GetX (m_SpatialSorted[m_NumIndividuals / 2]), GetY (m_SpatialSorted[m_NumIndividuals / 2]), true))
+			if (this.PointLessThan(x - radius, y - radius, GetX (m_SpatialSorted[m_NumIndividuals / 2]), GetY (m_SpatialSorted[m_NumIndividuals / 2]), true))
 				middle = 0;
 			else
 				middle = m_NumIndividuals / 2;
@@ -2163,7 +2163,7 @@ namespace BioLib
 				{
 					break;
 				}
-				else if (this.GetX(m_SpatialSorted[index]) >= r.X)
+				else if (this.PointInRect(GetX (m_SpatialSorted[index]), GetY (m_SpatialSorted[index]), r))
 				{
 					foundat = index;
 					break;
@@ -2203,7 +2203,7 @@ namespace BioLib
 			long foundat = -1;
 			
 			long middle;
-			if (this.PointLessThan(el.Left(), el.Right(), GetX (m_SpatialSorted[m_NumIndividuals / 2]), GetY (m_SpatialSorted[m_NumIndividuals / 2]), true))
+			if (this.PointLessThan(el.Left(), int.MinValue, GetX (m_SpatialSorted[m_NumIndividuals / 2]), GetY (m_SpatialSorted[m_NumIndividuals / 2]), true))
 				middle = 0;
 			else
 				middle = m_NumIndividuals / 2;
@@ -2214,7 +2214,7 @@ namespace BioLib
 				{
 					break;
 				}
-				else if (this.GetX(m_SpatialSorted[index]) >= el.Left())
+				else if (el.PointInEllipse(GetX (m_SpatialSorted[index]), GetY (m_SpatialSorted[index])))
 				{
 					foundat = index;
 					break;

@@ -11,6 +11,30 @@ namespace BioLib
 		private int m_2a;
 		private int m_Left;
 		private int m_Right;
+
+		// the axis-aligned ellipse inscribed in r, as System.Drawing draws an ellipse from its bounding rectangle
+		public EllipseClass(Rectangle r)
+		{
+			double a=Math.Max(r.Width, r.Height)/2.0;
+			double b=Math.Min(r.Width, r.Height)/2.0;
+			int c=Convert.ToInt32(Math.Sqrt(a*a-b*b));
+			int centreX=r.X+r.Width/2;
+			int centreY=r.Y+r.Height/2;
+
+			if (r.Width>=r.Height)
+			{
+				m_Focus1=new Point(centreX-c, centreY);
+				m_Focus2=new Point(centreX+c, centreY);
+			}
+			else
+			{
+				m_Focus1=new Point(centreX, centreY-c);
+				m_Focus2=new Point(centreX, centreY+c);
+			}
+			m_2a=Math.Max(r.Width, r.Height);
+			m_Left=r.Left;
+			m_Right=r.Right;
+		}
 		
 		public bool PointInEllipse(int x, int y)
 		{
