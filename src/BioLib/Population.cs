@@ -1230,7 +1230,7 @@ namespace BioLib
 	            
 	            double[] accPofA = new double[probsOfAssignment.Length - 1];
             	accPofA[0] = probsOfAssignment[0];
-	            for (long i = 1; i < accPofA.Length - 1; i ++)
+	            for (long i = 1; i < accPofA.Length; i ++)
 	            {
 		            accPofA[i] = accPofA[i-1] + probsOfAssignment[i];
 	            }

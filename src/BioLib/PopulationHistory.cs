@@ -319,59 +319,58 @@ namespace BioLib
 
 		public void AddTimeSteps(long numTimeSteps, bool inPast)
 		{
-			if(!inPast)
-			{
-				long n = m_X.Length;
-				long m = numTimeSteps + n;
-				int[][] oX = new int[m][];
-				int[][] oY = new int[m][];
-				string[][] oName = new string[m][];
-				object[][][] oVar = new object[m][][];
+			long n = m_X.Length;
+			long m = numTimeSteps + n;
+			long first = inPast ? numTimeSteps : 0; // new steps in the past go before the existing ones
+			int[][] oX = new int[m][];
+			int[][] oY = new int[m][];
+			string[][] oName = new string[m][];
+			object[][][] oVar = new object[m][][];
 
-				for(long i=0; i<n; i++)
+			for(long i=0; i<n; i++)
+			{
+				oX[i] = new int[m_X[i].Length];
+				oY[i] = new int[m_X[i].Length];
+				oName[i] = new string[m_X[i].Length];
+				oVar[i] = new object[m_X[i].Length][];
+				for(long j=0; j<m_X[i].Length; j++)
 				{
-					oX[i] = new int[m_X[i].Length];
-					oY[i] = new int[m_X[i].Length];
-					oName[i] = new string[m_X[i].Length];
-					oVar[i] = new object[m_X[i].Length][];
-					for(long j=0; j<m_X[i].Length; j++)
+					oX[i][j] = m_X[i][j];
+					oY[i][j] = m_Y[i][j];
+					oName[i][j] = m_Name[i][j];
+					if(m_VarNames!=null)
 					{
-						oX[i][j] = m_X[i][j];
-						oY[i][j] = m_Y[i][j];
-						oName[i][j] = m_Name[i][j];
-						if(m_VarNames!=null)
+						oVar[i][j] = new object[m_Vars[i][j].Length];
+						for(int k=0; k<m_Vars[i][j].Length; k++)
 						{
-							oVar[i][j] = new object[m_Vars[i][j].Length];
-							for(int k=0; k<m_Vars[i][j].Length; k++)
-							{
-								oVar[i][j][k]=m_Vars[i][j][k];
-							}
+							oVar[i][j][k]=m_Vars[i][j][k];
 						}
 					}
 				}
-				m_X = new int[m][];
-				m_Y = new int[m][];
-				m_Name = new string[m][];
-				m_Vars = new object[m][][];
+			}
+			m_X = new int[m][];
+			m_Y = new int[m][];
+			m_Name = new string[m][];
+			m_Vars = new object[m][][];
 
-				for(long i=0; i<n; i++)
+			for(long i=0; i<n; i++)
+			{
+				long t = first + i;
+				m_X[t] = new int[oX[i].Length];
+				m_Y[t] = new int[oX[i].Length];
+				m_Name[t] = new string[oX[i].Length];
+				m_Vars[t] = new object[oX[i].Length][];
+				for(long j=0; j<m_X[t].Length; j++)
 				{
-					m_X[i] = new int[oX[i].Length];
-					m_Y[i] = new int[oX[i].Length];
-					m_Name[i] = new string[oX[i].Length];
-					m_Vars[i] = new object[oX[i].Length][];
-					for(long j=0; j<m_X[i].Length; j++)
+					m_X[t][j] = oX[i][j];
+					m_Y[t][j] = oY[i][j];
+					m_Name[t][j] = oName[i][j];
+					if(m_VarNames!=null)
 					{
-						m_X[i][j] = oX[i][j];
-						m_Y[i][j] = oY[i][j];
-						m_Name[i][j] = oName[i][j];
-						if(m_VarNames!=null)
+						m_Vars[t][j] = new object[oVar[i][j].Length];
+						for(int k=0; k<m_Vars[t][j].Length; k++)
 						{
-							m_Vars[i][j] = new object[oVar[i][j].Length];
-							for(int k=0; k<m_Vars[i][j].Length; k++)
-							{
-								m_Vars[i][j][k]=oVar[i][j][k];
-							}
+							m_Vars[t][j][k]=oVar[i][j][k];
 						}
 					}
 				}

@@ -126,7 +126,7 @@ namespace BioLib
 			k.InnerText = var.ToString();
 			if (!attribName.Equals(string.Empty) && attrib!=null)
 			{
-				XmlAttribute attr = doc.CreateAttribute(@"NumVars");
+				XmlAttribute attr = doc.CreateAttribute(attribName);
 				attr.Value = attrib.ToString();
 				k.Attributes.Append(attr);
 			}
@@ -146,7 +146,7 @@ namespace BioLib
 			k.InnerText = var.ToString();
 			if (!attribName.Equals(string.Empty) && attrib!=null)
 			{
-				XmlAttribute attr = doc.CreateAttribute(@"NumVars");
+				XmlAttribute attr = doc.CreateAttribute(attribName);
 				attr.Value = attrib.ToString();
 				k.Attributes.Append(attr);
 			}
@@ -167,7 +167,7 @@ namespace BioLib
 			k.InnerText = var.ToString();
 			if (!attribName.Equals(string.Empty) && attrib!=null)
 			{
-				XmlAttribute attr = doc.CreateAttribute(@"NumVars");
+				XmlAttribute attr = doc.CreateAttribute(attribName);
 				attr.Value = attrib.ToString();
 				k.Attributes.Append(attr);
 			}
@@ -187,7 +187,7 @@ namespace BioLib
 			k.InnerText = var.ToString();
 			if (!attribName.Equals(string.Empty) && attrib!=null)
 			{
-				XmlAttribute attr = doc.CreateAttribute(@"NumVars");
+				XmlAttribute attr = doc.CreateAttribute(attribName);
 				attr.Value = attrib.ToString();
 				k.Attributes.Append(attr);
 			}
@@ -206,7 +206,7 @@ namespace BioLib
 			k.InnerText = var;
 			if (!attribName.Equals(string.Empty) && attrib!=null)
 			{
-				XmlAttribute attr = doc.CreateAttribute(@"NumVars");
+				XmlAttribute attr = doc.CreateAttribute(attribName);
 				attr.Value = attrib.ToString();
 				k.Attributes.Append(attr);
 			}

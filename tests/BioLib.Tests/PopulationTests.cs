@@ -108,5 +108,48 @@ namespace BioLib.Tests
 			Assert.Null(p.GetIndividual("x").GetAddlVar(2));
 			Assert.Null(p.GetIndividual("a"));
 		}
+
+		[Fact]
+		public void AddsDeletesFindsAndSetsIndividualVariables()
+		{
+			TestPopulation p=TestPopulation.Load(TestPopulation.Sample);
+
+			p.AddAdditionalVar("Tagged", DataTypes.DataTypesEnum.BooleanData, "True");
+			p.AddAdditionalVar("Litter", DataTypes.DataTypesEnum.LongData, "4");
+			p.AddAdditionalVar("Note", DataTypes.DataTypesEnum.StringData, "none");
+			Assert.Equal(true, p.GetIndividual(2).GetAddlVar(3));
+			Assert.Equal(4L, p.GetIndividual(0).GetAddlVar(4));
+			Assert.Equal(4, p.GetAddlVarIndexFromName("LITTER"));
+			Assert.Equal(-1, p.GetAddlVarIndexFromName("Height"));
+			Assert.True(p.DeleteAdditionalVar(3));
+			Assert.False(p.DeleteAdditionalVar(5));
+			Assert.Equal(5, p.NumAdditionalVars());
+			Assert.Equal("none", p.GetIndividual(1).GetAddlVar(4));
+
+			Assert.True(p.SetIndividualVarTypeAppropriate("a", "Weight", "61.5"));
+			Assert.Equal(61.5, p.GetIndividual("a").GetAddlVar(2));
+			Assert.True(p.SetIndividualVarTypeAppropriate(1, 0, "9"));
+			Assert.Equal(9L, p.GetIndividual("b").GetAddlVar(0));
+			Assert.False(p.SetIndividualVarTypeAppropriate("z", "Weight", 1));
+			Assert.False(p.SetIndividualVarTypeAppropriate("a", "Height", 1));
+			Assert.False(p.SetIndividualVarTypeAppropriate("a", "Age", "old"));
+			Assert.Equal(3L, p.GetIndividual("a").GetAddlVar(0));
+		}
+
+		[Fact]
+		public void AssignsVariableAtRandomByProbabilities()
+		{
+			TestPopulation p=new TestPopulation();
+			int[] counts=new int[3];
+			string[] colours={"red", "green", "blue"};
+
+			p.Seed("random", 2000, 100, 100);
+			p.AddAdditionalVar("Colour", DataTypes.DataTypesEnum.StringData, colours, new double[] {0.3, 0.3, 0.4});
+			for (long i=0;i<2000;i++)
+				counts[Array.IndexOf(colours, p.GetIndividual(i).GetAddlVar(0))]++;
+			Assert.InRange(counts[0], 500, 700);
+			Assert.InRange(counts[1], 500, 700);
+			Assert.InRange(counts[2], 700, 900);
+		}
 	}
 }
