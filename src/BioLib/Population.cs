@@ -578,9 +578,11 @@ namespace BioLib
 
 			m_NumIndividuals = individual.Length;
 			m_IndividualArray = new Individual[m_NumIndividuals];
+			m_SpatialSorted = new long[m_NumIndividuals];
 
 			for (long i = 0; i < individual.Length; i ++)
 			{
+				m_SpatialSorted[i] = i;
 				object[] define = new object[m_NumAdditionalVars];
 				
 				for (int j = 0; j < m_NumAdditionalVars; j ++)

@@ -66,18 +66,20 @@ namespace BioLib
 				int numIndividuals;
 				char[] delimiterChars = { ',' };
 				varNames = strData.Split(delimiterChars);
-				numIndividuals = varNames.Length;
+				numIndividuals = (navTimeStep.SelectSingleNode("X").Value.Length==0)?0:varNames.Length; // a step with no individuals has no x
 
 				m_Name[i] = new string[numIndividuals];
 				m_X[i] = new int[numIndividuals];
 				m_Y[i] = new int[numIndividuals];
 
-				if(numVars>0)
+				if(m_VarNames!=null)
 				{
 					m_Vars[i] = new object[numIndividuals][];
 					for(j=0;j<numIndividuals;j++)
 						m_Vars[i][j] = new object[numVars];
 				}
+				if(numIndividuals==0)
+					continue;
 				
 				if(varNames.Length != numIndividuals)
 					return;
@@ -130,7 +132,7 @@ namespace BioLib
 						if(varNames.Length < numIndividuals )
 							return;
 
-						switch(varTypeList[k])
+						switch((varTypeList==null)?DataTypes.DataTypesEnum.StringData:varTypeList[k])
 						{
 							case DataTypes.DataTypesEnum.BooleanData:
 								for(j=0;j<numIndividuals;j++)
@@ -403,7 +405,7 @@ namespace BioLib
 				{
 					strData +=m_Name[i][j] + ",";
 				}
-				namRecord.InnerText = strData.Substring(0, strData.Length-1);
+				namRecord.InnerText = strData.Substring(0, Math.Max(strData.Length-1, 0));
 				
 				XmlElement xRecord = doc.CreateElement("X");
 				timeRecord.AppendChild(xRecord);
@@ -412,7 +414,7 @@ namespace BioLib
 				{
 					strData = strData + m_X[i][j].ToString() + ",";
 				}
-				xRecord.InnerText = strData.Substring(0,strData.Length-1);
+				xRecord.InnerText = strData.Substring(0,Math.Max(strData.Length-1,0));
 					
 				XmlElement yRecord = doc.CreateElement("Y");
 				timeRecord.AppendChild(yRecord);
@@ -421,7 +423,7 @@ namespace BioLib
 				{
 					strData = strData + m_Y[i][j].ToString() + ",";
 				}
-				yRecord.InnerText = strData.Substring(0,strData.Length-1);
+				yRecord.InnerText = strData.Substring(0,Math.Max(strData.Length-1,0));
 				for(int j=0; j<numVars; j++)
 				{
 					XmlElement varRecord = doc.CreateElement("AdditionalVar");
@@ -434,7 +436,7 @@ namespace BioLib
 						else
 							strData = strData + m_Vars[i][k][j].ToString() + ",";
 					}
-					varRecord.InnerText = strData.Substring(0,strData.Length-1);
+					varRecord.InnerText = strData.Substring(0,Math.Max(strData.Length-1,0));
 					
 				}
 			}

@@ -65,14 +65,19 @@ namespace BioLib.Tests
 			XmlDocument doc=new XmlDocument();
 			XmlElement e=doc.CreateElement("Select");
 
-			crit.BuildCriteria(p, new string[] {"Age >= 3", "Sex = F ANDNOT Weight > 70"});
+			crit.BuildCriteria(p, new string[] {"Age >= 3", "Sex = F ANDNOT Weight > 70", "Sex = \"F adult\""});
 			crit.ToXML(e, doc, p);
-			Assert.Equal("<Select><Criteria>Age &gt;= 3</Criteria><Criteria>Sex = F ANDNOT Weight &gt; 70</Criteria></Select>", e.OuterXml);
+			Assert.Equal("<Select><Criteria>Age &gt;= 3</Criteria><Criteria>Sex = F ANDNOT Weight &gt; 70</Criteria><Criteria>Sex = \"F adult\"</Criteria></Select>", e.OuterXml);
 			doc.AppendChild(e);
 			IndividualCriteriaList read=new IndividualCriteriaList(doc.CreateNavigator().SelectSingleNode("Select"), doc, p);
-			Assert.Equal(2, read.GetNumCriteria());
+			Assert.Equal(3, read.GetNumCriteria());
 			Assert.Equal("Sex = F ANDNOT Weight > 70", read.GetCriteriaString(p, 1));
 			Assert.Equal("b", Selected(p, read, 1));
+			Assert.Equal("Sex = \"F adult\"", read.GetCriteriaString(p, 2));
+
+			// a criterion that can't be built is reported, not left unbuilt
+			e.AppendChild(doc.CreateElement("Criteria")).InnerText="Height > 2";
+			Assert.Throws<ArgumentException>(() => new IndividualCriteriaList(doc.CreateNavigator().SelectSingleNode("Select"), doc, p));
 		}
 
 		[Theory]

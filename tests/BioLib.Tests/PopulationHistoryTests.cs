@@ -72,6 +72,34 @@ namespace BioLib.Tests
 			Assert.Equal(11L, read.GetVar(1, 1, 0));
 			Assert.Equal("", read.GetVar(1, 0, 1));
 			Assert.Equal(new object[] {1L, "F"}, read.GetVarArray(0, 1));
+
+			// without a type list the values are read as text
+			iter=doc.CreateNavigator().Select("History");
+			iter.MoveNext();
+			Assert.Equal("11", new PopulationHistory(iter, null).GetVar(1, 1, 0));
+		}
+
+		[Fact]
+		public void WritesAStepWithNoIndividualsAndAddsStepsToAHistoryReadWithoutVariables()
+		{
+			PopulationHistory h=new PopulationHistory(2, null);
+			XmlDocument doc=new XmlDocument();
+			XmlElement e=doc.CreateElement("History");
+
+			h.SetNumIndividuals(0, 1);
+			h.SetData(0, 0, 4, 5);
+			h.SetNumIndividuals(1, 0);
+			h.ToXML(doc, e);
+			doc.AppendChild(e);
+			XPathNodeIterator iter=doc.CreateNavigator().Select("History");
+			iter.MoveNext();
+			PopulationHistory read=new PopulationHistory(iter, null);
+			Assert.Equal("", read.CheckValid());
+			Assert.Equal(1, read.GetNumIndividuals(0));
+			Assert.Equal(0, read.GetNumIndividuals(1));
+			read.AddTimeSteps(1);
+			Assert.Equal(3, read.GetNumTimeSteps());
+			Assert.Equal(5, read.GetY(0, 0));
 		}
 	}
 }

@@ -107,6 +107,7 @@ namespace BioLib.Tests
 			Assert.Equal(-1, p.GetX(1));
 			Assert.Null(p.GetIndividual("x").GetAddlVar(2));
 			Assert.Null(p.GetIndividual("a"));
+			TestPopulation.AssertSpatialOrder(p);
 		}
 
 		[Fact]

@@ -35,7 +35,9 @@ namespace BioLib
 			{
 				critList[i++]=iter.Current.Value;
 			}
-			BuildCriteria(popRef, critList);
+			i=BuildCriteria(popRef, critList);
+			if (i>=0)
+				throw new ArgumentException("Criteria "+i.ToString()+" is not valid: "+critList[i]);
 		}
 
 		public object GetVal(int index, int subIndex)
@@ -313,12 +315,20 @@ namespace BioLib
 			string retVal;
 			int i;
 
-			retVal=popRef.GetAdditionalVarName(m_CriteriaVarIndex[index][0])+" "+ops.OpString(m_CriteriaOp[index][0])+" "+m_CriteriaVal[index][0].ToString();
+			retVal=popRef.GetAdditionalVarName(m_CriteriaVarIndex[index][0])+" "+ops.OpString(m_CriteriaOp[index][0])+" "+ValString(m_CriteriaVal[index][0]);
 			for (i=1;i<m_CriteriaVal[index].Length;i++)
 			{
-				retVal=retVal+" "+ops.OpString(m_CriteriaANDOR[index][i])+" "+popRef.GetAdditionalVarName(m_CriteriaVarIndex[index][i])+" "+ops.OpString(m_CriteriaOp[index][i])+" "+m_CriteriaVal[index][i].ToString();
+				retVal=retVal+" "+ops.OpString(m_CriteriaANDOR[index][i])+" "+popRef.GetAdditionalVarName(m_CriteriaVarIndex[index][i])+" "+ops.OpString(m_CriteriaOp[index][i])+" "+ValString(m_CriteriaVal[index][i]);
 			}
 			return retVal;
+		}
+
+		// a value with a space is quoted, as BuildCriteria reads it
+		private string ValString(object val)
+		{
+			string s=val.ToString();
+
+			return (s.IndexOf(" ")<0)?s:"\""+s+"\"";
 		}
 
 		public void ToXML(XmlElement iclNode, XmlDocument doc, Population popRef)
