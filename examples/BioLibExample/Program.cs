@@ -28,6 +28,8 @@ namespace BioLibExample
 
 	public class Program
 	{
+		const string Usage="usage: BioLibExample.exe POPULATION [HISTORY ...] [--circle X Y RADIUS] [--criteria \"TEXT\"] [--save FILE]";
+
 		public static int Main(string[] args)
 		{
 			ArrayList history=new ArrayList();
@@ -38,26 +40,34 @@ namespace BioLibExample
 
 			if (args.Length==0)
 			{
-				Console.Error.WriteLine("usage: BioLibExample.exe POPULATION [HISTORY ...] [--circle X Y RADIUS] [--criteria \"TEXT\"] [--save FILE]");
+				Console.Error.WriteLine(Usage);
 				return 2;
 			}
-			for (i=1;i<args.Length;i++)
+			try
 			{
-				switch (args[i])
+				for (i=1;i<args.Length;i++)
 				{
-					case "--circle":
-						circle=new int[] {Convert.ToInt32(args[++i]), Convert.ToInt32(args[++i]), Convert.ToInt32(args[++i])};
-						break;
-					case "--criteria":
-						criteria=args[++i];
-						break;
-					case "--save":
-						save=args[++i];
-						break;
-					default:
-						history.Add(args[i]);
-						break;
+					switch (args[i])
+					{
+						case "--circle":
+							circle=new int[] {Convert.ToInt32(args[++i]), Convert.ToInt32(args[++i]), Convert.ToInt32(args[++i])};
+							break;
+						case "--criteria":
+							criteria=args[++i];
+							break;
+						case "--save":
+							save=args[++i];
+							break;
+						default:
+							history.Add(args[i]);
+							break;
+					}
 				}
+			}
+			catch (SystemException) // an option without its values, or a circle that isn't in whole numbers
+			{
+				Console.Error.WriteLine(Usage);
+				return 2;
 			}
 
 			ExamplePopulation pop=new ExamplePopulation();
