@@ -228,17 +228,17 @@ namespace BioLib
 
 			this.SetXYPointersToDefault ();
 
-			int numIN = 0;
+			int numNullXY = 0;
 			if (spatialSort)
 			{
 				for (long i=0; i < m_NumIndividuals; i ++)
 				{
 					if (this.GetX(i) < 0 || this.GetY(i) < 0) // Can't index if there's a NULL x or y
-						numIN ++;
+						numNullXY ++;
 				}
 			}
 
-			if (spatialSort && numIN == m_NumIndividuals)
+			if (spatialSort && numNullXY == m_NumIndividuals)
 			{
 				for (long i=0; i < m_NumIndividuals; i ++)
 				{
@@ -402,20 +402,20 @@ namespace BioLib
 
 			this.SetXYPointersToDefault ();
 
-			int numIN;
+			int numNullXY;
 			if (!isHistory)
 			{
 				// If all x and y are negative it's because they're listed as NA in 
 				// the original population file. In this case we don't want to map
 				// to an invalid location. So set the spatial index to the order
-				numIN = 0;
+				numNullXY = 0;
 				for (long i=0; i < m_NumIndividuals; i ++)
 				{
 					if (this.GetX(i) < 0 || this.GetY(i) < 0) // Can't index if there's a NULL x or y
-						numIN ++;
+						numNullXY ++;
 				}
 
-				if (numIN == m_NumIndividuals && spatialSort == true)
+				if (numNullXY == m_NumIndividuals && spatialSort == true)
 				{
 					for (long i=0; i < m_NumIndividuals; i ++)
 					{
@@ -572,22 +572,20 @@ namespace BioLib
 
 		public void ModifyIndividualList(string individualNames)
 		{
-			string individuals = individualNames;
+			string[] names = individualNames.Split(',');
 
-			string[] individual = individuals.Split(',');
-
-			m_NumIndividuals = individual.Length;
+			m_NumIndividuals = names.Length;
 			m_IndividualArray = new Individual[m_NumIndividuals];
 			m_SpatialSorted = new long[m_NumIndividuals];
 
-			for (long i = 0; i < individual.Length; i ++)
+			for (long i = 0; i < names.Length; i ++)
 			{
 				m_SpatialSorted[i] = i;
-				object[] define = new object[m_NumAdditionalVars];
+				object[] addlVars = new object[m_NumAdditionalVars];
 				
 				for (int j = 0; j < m_NumAdditionalVars; j ++)
-					define[j] = null;
-				m_IndividualArray[i] = new Individual(individual[i], -1, -1, i, define);
+					addlVars[j] = null;
+				m_IndividualArray[i] = new Individual(names[i], -1, -1, i, addlVars);
 			}
 		}
 
@@ -1065,7 +1063,7 @@ namespace BioLib
 				return indices[0];
 			
 			int shortestDistance = bufferRadius + 1;
-			long indCount = indices[0];
+			long nearestIndex = indices[0];
 			
 			for (int i = 0; i < indices.Length; i ++)
 			{
@@ -1076,11 +1074,11 @@ namespace BioLib
 				else if (distance < shortestDistance)
 				{
 					shortestDistance = distance;
-					indCount = indices[i];
+					nearestIndex = indices[i];
 				}
 			}
 
-			return indCount;
+			return nearestIndex;
 		}
 
 		public long GetIndividualIndexHistory (long timeStep, object name)
@@ -1527,8 +1525,8 @@ namespace BioLib
 			long bI = startIndex + 1;
 			long tI = endIndex - 2;
 			
-			bool go = false;
-			while (!go)
+			bool done = false;
+			while (!done)
 			{
 				while (PointLessThan(GetX(m_SpatialSorted[bI]), GetY(m_SpatialSorted[bI]), GetX(m_SpatialSorted[vL]), GetY(m_SpatialSorted[vL]), false))
 					bI ++;
@@ -1539,7 +1537,7 @@ namespace BioLib
 				if (bI < tI)
 					SwapNodeIndices(bI, tI);
 				else
-					go = true;
+					done = true;
 			}
 			
 			SwapNodeIndices(bI, endIndex - 1);
@@ -1598,11 +1596,11 @@ namespace BioLib
 			long bI = startIndex + 1;
 			long tI = endIndex - 2;
 			
-			bool go = false;
+			bool done = false;
 			
 			long vL;
 			
-			while (!go)
+			while (!done)
 			{
 				vL = endIndex - 1;
 
@@ -1617,7 +1615,7 @@ namespace BioLib
                 if (bI < tI)
 					SwapNodeIndices(bI, tI);
 				else
-					go = true;
+					done = true;
 			}
 
 			SwapNodeIndices(bI, endIndex - 1);

@@ -65,8 +65,8 @@ namespace BioLib
 				string strData = iterData.Current.Value;
 				int numIndividuals;
 				char[] delimiterChars = { ',' };
-				varNames = strData.Split(delimiterChars);
-				numIndividuals = (navTimeStep.SelectSingleNode("X").Value.Length==0)?0:varNames.Length; // a step with no individuals has no x
+				string[] values = strData.Split(delimiterChars);
+				numIndividuals = (navTimeStep.SelectSingleNode("X").Value.Length==0)?0:values.Length; // a step with no individuals has no x
 
 				m_Name[i] = new string[numIndividuals];
 				m_X[i] = new int[numIndividuals];
@@ -81,24 +81,23 @@ namespace BioLib
 				if(numIndividuals==0)
 					continue;
 				
-				if(varNames.Length != numIndividuals)
+				if(values.Length != numIndividuals)
 					return;
 
-				for(j=0;j<varNames.Length;j++)
-					m_Name[i][j] = varNames[j];
+				for(j=0;j<values.Length;j++)
+					m_Name[i][j] = values[j];
 
 				iterData = navTimeStep.Select("X");	
 
 				iterData.MoveNext();
 				strData = iterData.Current.Value;
 
-				delimiterChars[0] = ',';
-				varNames = strData.Split(delimiterChars);
-				if(varNames.Length != numIndividuals)
+				values = strData.Split(delimiterChars);
+				if(values.Length != numIndividuals)
 					return;
 
-				for(j=0;j<varNames.Length;j++)
-					m_X[i][j] = Convert.ToInt32(varNames[j]);
+				for(j=0;j<values.Length;j++)
+					m_X[i][j] = Convert.ToInt32(values[j]);
 
 
 				iterData = navTimeStep.Select("Y");	
@@ -106,13 +105,12 @@ namespace BioLib
 				iterData.MoveNext();
 				strData = iterData.Current.Value;
 
-				delimiterChars[0] = ',';
-				varNames = strData.Split(delimiterChars);
-				if(varNames.Length != numIndividuals)
+				values = strData.Split(delimiterChars);
+				if(values.Length != numIndividuals)
 					return;
 
-				for(j=0;j<varNames.Length;j++)
-					m_Y[i][j] = Convert.ToInt32(varNames[j]);
+				for(j=0;j<values.Length;j++)
+					m_Y[i][j] = Convert.ToInt32(values[j]);
 
 				if(numVars>0)
 				{
@@ -127,9 +125,8 @@ namespace BioLib
 						strData = iterData.Current.Value;
 
 
-						delimiterChars[0] = ',';
-						varNames = strData.Split(delimiterChars);
-						if(varNames.Length < numIndividuals )
+						values = strData.Split(delimiterChars);
+						if(values.Length < numIndividuals )
 							return;
 
 						switch((varTypeList==null)?DataTypes.DataTypesEnum.StringData:varTypeList[k])
@@ -138,7 +135,7 @@ namespace BioLib
 								for(j=0;j<numIndividuals;j++)
 								{
 									try{
-										m_Vars[i][j][k] = Convert.ToBoolean(varNames[j]);
+										m_Vars[i][j][k] = Convert.ToBoolean(values[j]);
 									}
 									catch{
 										m_Vars[i][j][k] = false;
@@ -149,7 +146,7 @@ namespace BioLib
 								for(j=0;j<numIndividuals;j++)
 								{
 									try{
-										m_Vars[i][j][k] = Convert.ToDouble(varNames[j]);
+										m_Vars[i][j][k] = Convert.ToDouble(values[j]);
 									}
 									catch{
 										m_Vars[i][j][k] = 0;
@@ -160,7 +157,7 @@ namespace BioLib
 								for(j=0;j<numIndividuals;j++)
 								{
 									try{
-										m_Vars[i][j][k] = Convert.ToInt64(varNames[j]);
+										m_Vars[i][j][k] = Convert.ToInt64(values[j]);
 									}
 									catch
 									{
@@ -171,7 +168,7 @@ namespace BioLib
 							case DataTypes.DataTypesEnum.StringData:
 								for(j=0;j<numIndividuals;j++)
 								{
-									m_Vars[i][j][k] = varNames[j];
+									m_Vars[i][j][k] = values[j];
 								}
 								break;
 							default:
@@ -397,15 +394,15 @@ namespace BioLib
 			{
 				XmlElement timeRecord = doc.CreateElement("TimeStep");
 				historyNode.AppendChild(timeRecord);
-				XmlElement namRecord = doc.CreateElement("Name");
-				timeRecord.AppendChild(namRecord);
+				XmlElement nameRecord = doc.CreateElement("Name");
+				timeRecord.AppendChild(nameRecord);
 
 				string strData="";
 				for(int j=0; j<m_Name[i].Length; j++)
 				{
 					strData +=m_Name[i][j] + ",";
 				}
-				namRecord.InnerText = strData.Substring(0, Math.Max(strData.Length-1, 0));
+				nameRecord.InnerText = strData.Substring(0, Math.Max(strData.Length-1, 0));
 				
 				XmlElement xRecord = doc.CreateElement("X");
 				timeRecord.AppendChild(xRecord);
