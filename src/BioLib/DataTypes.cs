@@ -25,10 +25,7 @@ namespace BioLib
 
 		public static DataTypesEnum GetEnumFromInt(int i)
 		{
-			DataTypesEnum tmp;
-
-			tmp=DataTypesEnum.BooleanData;
-			return (DataTypesEnum)((int)tmp+i);
+			return (DataTypesEnum)i;
 		}
 
 		public static object ObjectConvert(object obj,DataTypesEnum objDataType)

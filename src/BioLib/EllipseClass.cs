@@ -59,7 +59,7 @@ namespace BioLib
 
 		private int GetDistance(int x1, int y1, int x2, int y2)
 		{
-			return (Convert.ToInt32(Math.Sqrt(Math.Pow(((double)(x1-x2)),2)+Math.Pow(((double)(y1-y2)),2))));
+			return (Convert.ToInt32(Math.Sqrt(Math.Pow(x1-x2,2)+Math.Pow(y1-y2,2))));
 		}
 	}
 }

@@ -1,6 +1,4 @@
 using System;
-using System.Drawing.Text;
-using System.Drawing.Imaging;
 
 namespace BioLib
 {

@@ -966,8 +966,8 @@ namespace BioLib
 			{
 				for (int i = 0; i < m_NumIndividuals; i ++) 
 				{
-					m_IndividualArray[i].SetX(randomNumber.Next(0, Convert.ToInt32(landscapeWidth)));
-					m_IndividualArray[i].SetY(randomNumber.Next(0, Convert.ToInt32(landscapeHeight)));
+					m_IndividualArray[i].SetX(randomNumber.Next(0, landscapeWidth));
+					m_IndividualArray[i].SetY(randomNumber.Next(0, landscapeHeight));
 
 					m_IndividualArray[i].SetSpatialIndex(i);
 
@@ -1003,7 +1003,7 @@ namespace BioLib
 		}
 		public Individual GetIndividual(string name)
 		{
-			if (name.ToString().Equals (string.Empty))
+			if (name.Equals (string.Empty))
 				return null;
 
 			long index = 0;
@@ -1022,7 +1022,7 @@ namespace BioLib
 		}
 		public long GetIndividualIndex(string name)
 		{
-			if (name.ToString().Equals(string.Empty))
+			if (name.Equals(string.Empty))
 				return -1;
 			
 			long index = 0;
@@ -1729,7 +1729,7 @@ namespace BioLib
 
 		protected int GetDistance(int x1, int y1, int x2, int y2)
 		{
-			return Convert.ToInt32(Math.Sqrt(Math.Pow((double) (x1 - x2), 2.0) + Math.Pow((double) (y1 - y2), 2.0)));
+			return Convert.ToInt32(Math.Sqrt(Math.Pow(x1 - x2, 2.0) + Math.Pow(y1 - y2, 2.0)));
 		}
 		protected bool PointInRect(int x, int y, Rectangle r)
 		{

@@ -21,10 +21,7 @@ namespace BioLib
 
 		public static SpatialSeedMethodsEnum GetEnumFromInt(int i)
 		{
-			SpatialSeedMethodsEnum tmp;
-
-            tmp = SpatialSeedMethodsEnum.UniformRandom;
-            return (SpatialSeedMethodsEnum)((int)tmp + i);
+			return (SpatialSeedMethodsEnum)i;
 		}
 
 
