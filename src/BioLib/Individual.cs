@@ -132,15 +132,9 @@ namespace BioLib
 				m_Name=s;
 			else
 			{
-				s=n.GetAttribute("Name","");
+				s=n.GetAttribute("Index","");
 				if (s.Length==0)
-				{
-					s=n.GetAttribute("Index","");
-					if (s.Length==0)
-						m_Name="";
-					else
-						m_Name=s;
-				}
+					m_Name="";
 				else
 					m_Name=s;
 			}

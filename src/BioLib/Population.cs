@@ -708,7 +708,7 @@ namespace BioLib
 			m_History.SetNumIndividuals(timeStep, pop.NumIndividuals());
 
 
-			// set the time step's x, y, and va
+			// set the time step's x, y, and variables
 			for (long j = 0; j < pop.NumIndividuals(); j ++)
 			{
 				m_History.SetName(timeStep, j, pop.GetIndividual(j).GetName());
@@ -734,7 +734,7 @@ namespace BioLib
 			m_History.SetNumIndividuals(timeStep, m_NumIndividuals);
 			
 			
-			// set the time step's x, y, and va
+			// set the time step's x, y, and variables
 			for (long j = 0; j < m_NumIndividuals; j ++)
 			{
 				m_History.SetName(timeStep, j, m_IndividualArray[j].GetName());
